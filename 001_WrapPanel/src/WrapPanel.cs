@@ -24,13 +24,29 @@ namespace WrapPanel
 
         protected override Size MeasureOverride(Size availableSize)
         {
+            // The desired size is the extent that ArrangeOverride lays out: a line wraps when the
+            // next child would pass the edge, and the next line starts past its largest child.
+            bool horizontal = Orientation == Orientation.Horizontal;
+            double limit = horizontal ? availableSize.Width : availableSize.Height;
+            double along = 0, across = 0, lineSize = 0, maxAlong = 0;
+            int i = 0;
             foreach (UIElement child in Children)
             {
                 // Each child is measured against the whole available size, and arrange uses the
                 // resulting DesiredSize.
                 child.Measure(new Size(availableSize.Width, availableSize.Height));
+                double childAlong = horizontal ? child.DesiredSize.Width : child.DesiredSize.Height;
+                if (i++ > 0 && along + childAlong > limit)
+                {
+                    across += lineSize;
+                    along = 0;
+                    lineSize = 0;
+                }
+                along += childAlong;
+                lineSize = Math.Max(lineSize, horizontal ? child.DesiredSize.Height : child.DesiredSize.Width);
+                maxAlong = Math.Max(maxAlong, along);
             }
-            return base.MeasureOverride(availableSize);
+            return horizontal ? new Size(maxAlong, across + lineSize) : new Size(across + lineSize, maxAlong);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
