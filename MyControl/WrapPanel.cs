@@ -20,7 +20,7 @@ namespace MyControl
             foreach (UIElement child in Children)
             {
                 // Measure child element with available size
-                child.Measure(new Size(availableSize.Width, availableSize.Height));
+                child.Measure(availableSize);
 
                 // Wrap where ArrangeOverride wraps: when this child would pass availableSize.Width
                 if (i++ > 0 && nextLocation.X + child.DesiredSize.Width > availableSize.Width)

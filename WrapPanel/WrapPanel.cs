@@ -34,7 +34,7 @@ namespace WrapPanel
             {
                 // Each child is measured against the whole available size, and arrange uses the
                 // resulting DesiredSize.
-                child.Measure(new Size(availableSize.Width, availableSize.Height));
+                child.Measure(availableSize);
                 double childAlong = horizontal ? child.DesiredSize.Width : child.DesiredSize.Height;
                 if (i++ > 0 && along + childAlong > limit)
                 {
